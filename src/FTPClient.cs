@@ -3,14 +3,15 @@ using System.Collections.Generic;
 using System.Net;
 using System.IO;
 using System.Collections;
+using System.Text.RegularExpressions;
 
 namespace TELLAVIA
 {
-    static class FTPClient
+    public static class FTPClient
     {
         /// <summary>
-        /// Lists a remote folder with LIST. StatusCode is -1 when the request fails and 0 after a
-        /// completed read.
+        /// Lists a remote folder with LIST. StatusCode is -1 when the request or the read fails and 0
+        /// after a completed read.
         /// </summary>
         public static FTPFileFolderList GetFilesAndFolders(string server, string folder, string username, string password)
         {
@@ -64,11 +65,11 @@ namespace TELLAVIA
                 {
                     req.Abort();
                     output.StatusCode = -1;
+                    return output;
                 }
             }
             req.Abort();
             ParseFilesAndFolders(output, list);
-            // This runs after the loop, so it overwrites a -1 set by a failed read.
             output.StatusCode = 0;
            
             return output;
@@ -197,9 +198,8 @@ namespace TELLAVIA
             req.Method = "MKD";
             try
             {
-                // Opening the request stream is what sends MKD here; any exception is reported as
-                // false.
-                req.GetRequestStream();
+                // Reading the reply is what sends MKD; a refusal throws and is reported as false.
+                req.GetResponse().Close();
             }
             catch
             {
@@ -253,16 +253,15 @@ namespace TELLAVIA
                 string curr = (string)response_lines[i];
                 // An empty line throws here, because Remove gets -1.
                 curr = curr.Remove(curr.Length - 1); //Remove the \r
+                // The name is whatever follows the eighth column, the time ("HH:MM") or the year.
+                string name = curr.Substring(Regex.Match(curr, @"^(\S+\s+){8}").Length);
                 if (curr[0] == 'd') //DIRECTORY!
                 {
-                    // The name is taken from 4 characters past the last ':', which matches a
-                    // "HH:MM name" time column; lines showing a year instead of a time lose the
-                    // name.
-                    output.Folders.Add(curr.Substring(curr.LastIndexOf(':') + 4));
+                    output.Folders.Add(name);
                 }
                 else //H3113 1S 4 F1L3!!
                 {
-                    output.Files.Add(curr.Substring(curr.LastIndexOf(':') + 4));
+                    output.Files.Add(name);
                 }
             }
         }

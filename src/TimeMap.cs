@@ -165,8 +165,8 @@ namespace TELLAVIA
                 e.Graphics.DrawString(tmp_time.ToShortTimeString(), ArialNormal, Brushes.Black, new PointF(Convert.ToSingle(TimesX), Convert.ToSingle(TimesY)));
                 for (int j = 1; j <= 7; j++)
                 {
-                    // tmp_time.Hour never reaches 24, so only the Day check can skip a row.
-                    if ((tmp_time.Hour != 24) && (tmp_time.Day != 2))
+                    // tmp_time.Hour never reaches 24, so no row is skipped on any date.
+                    if (tmp_time.Hour != 24)
                     {
                         info.Time = tmp_time;
                         info.Day = j;
