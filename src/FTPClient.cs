@@ -109,9 +109,9 @@ namespace TELLAVIA
            }
         /// <summary>
         /// Retrieves with RETR. The destination file is created or truncated before the request, so
-        /// a failed download leaves an empty or partial file.
+        /// a failed download leaves an empty or partial file and returns false.
         /// </summary>
-        public static void DownloadFile(string server, string ftp_path, string username, string password, string destination)
+        public static bool DownloadFile(string server, string ftp_path, string username, string password, string destination)
         {
             Uri u = new Uri("ftp://" + server + ftp_path);
 
@@ -138,14 +138,16 @@ namespace TELLAVIA
 
                     fs.WriteByte((byte)red);
                 }
-
+                resp.Close();
             }
             catch
             {
                 req.Abort();
+                fs.Close();
+                return false;
             }
             fs.Close();
-
+            return true;
         }
         /// <summary>
         /// A folder counts as existing when LIST succeeds and the first byte of the listing can be

@@ -33,9 +33,8 @@ namespace TELLAVIA
             {
                 for (int i = 0; i < Count; i++)
                 {
-                    // Time comparison includes the date part, so entries only match when built
-                    // from the same day's TimeIndex.
-                    if ((value.Day == this[i].Day) && (value.Time == this[i].Time))
+                    // Only the time of day is compared, so entries still match after midnight.
+                    if ((value.Day == this[i].Day) && (value.Time.TimeOfDay == this[i].Time.TimeOfDay))
                     {
                         this.RemoveAt(i);
                         return -1;
@@ -48,7 +47,7 @@ namespace TELLAVIA
             {
                 for (int i = 0; i < Count; i++)
                 {
-                    if ((value.Day == this[i].Day) && (value.Time == this[i].Time))
+                    if ((value.Day == this[i].Day) && (value.Time.TimeOfDay == this[i].Time.TimeOfDay))
                     {
                         return i;
                     }
@@ -193,10 +192,12 @@ namespace TELLAVIA
             {
                 this.BackColor = Color.White;
             }
+            ArialSmall.Dispose();
+            ArialNormal.Dispose();
 
-            // 283 with the default LargeChange of 10 gives a top value of 274, i.e. 274 × 5 = 1370
-            // minutes, 22:50.
-            vScrollBar1.Maximum = 283;
+            // 296 with the default LargeChange of 10 gives a top value of 287, i.e. 287 × 5 = 1435
+            // minutes, 23:55, so every row can be scrolled into view.
+            vScrollBar1.Maximum = 296;
         }
 
         private int ReturnMaxVisible()
@@ -258,9 +259,9 @@ namespace TELLAVIA
                     Y += TimeWidth;
                 }
                 this.Invalidate();
-                // Raised on every enabled mouse down, even when no cell was hit; it throws if
-                // nothing is subscribed.
-                OnTimeAddedOrRemoved(new EventArgs());
+                // Raised on every enabled mouse down, even when no cell was hit.
+                if (OnTimeAddedOrRemoved != null)
+                    OnTimeAddedOrRemoved(new EventArgs());
             }
         }
 

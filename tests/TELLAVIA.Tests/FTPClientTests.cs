@@ -39,11 +39,12 @@ namespace TELLAVIA.Tests
         }
 
         [Fact]
-        public void DownloadFileWritesTheRemoteBytes()
+        public void DownloadFileWritesTheRemoteBytesOrReturnsFalseForAMissingFile()
         {
             string destination = Path.GetTempFileName();
-            FTPClient.DownloadFile(ftp.Server, "/list/a.txt", FtpServer.User, FtpServer.Password, destination);
+            Assert.True(FTPClient.DownloadFile(ftp.Server, "/list/a.txt", FtpServer.User, FtpServer.Password, destination));
             Assert.Equal("alpha", File.ReadAllText(destination));
+            Assert.False(FTPClient.DownloadFile(ftp.Server, "/list/missing.txt", FtpServer.User, FtpServer.Password, destination));
             File.Delete(destination);
         }
 

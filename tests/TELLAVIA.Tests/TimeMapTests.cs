@@ -38,6 +38,7 @@ namespace TELLAVIA.Tests
         [Fact]
         public void MouseDownTogglesThatDayAndTimeAndRaisesTheEvent()
         {
+            new TestMap().Press(125, 61);
             TestMap map = new TestMap();
             int raised = 0;
             map.OnTimeAddedOrRemoved += e => raised++;
@@ -62,7 +63,6 @@ namespace TELLAVIA.Tests
             indexed.TopIndex = 60;
             foreach (TestMap map in new[] { scrolled, indexed })
             {
-                map.OnTimeAddedOrRemoved += e => { };
                 map.Press(75, 45);
                 Assert.Equal(DateTime.Today.AddHours(1), map.Times[0].Time);
             }
