@@ -21,13 +21,14 @@ namespace Example
                 def.RemoteFolder = args[1];
                 def.Username = args[2];
                 def.Password = args[3];
-                if (FTPClient.GetFilesAndFolders(def.Server, def.RemoteFolder, def.Username, def.Password).StatusCode == -1)
+                FTPFileFolderList list = FTPClient.GetFilesAndFolders(def.Server, def.RemoteFolder, def.Username, def.Password);
+                if (list.StatusCode == -1)
                     Console.WriteLine("Listing " + def.RemoteFolder + " failed.");
                 else
                 {
-                    foreach (string folder in FTPClient.GetDirectories(def.Server, def.RemoteFolder, def.Username, def.Password))
+                    foreach (string folder in list.Folders)
                         Console.WriteLine("Folder: " + folder);
-                    foreach (string file in FTPClient.GetFiles(def.Server, def.RemoteFolder, def.Username, def.Password))
+                    foreach (string file in list.Files)
                         Console.WriteLine("File: " + file);
                 }
             }
