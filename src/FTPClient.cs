@@ -32,7 +32,7 @@ namespace TELLAVIA
             {
                 resp = req.GetResponse();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 req.Abort();
                 output.StatusCode = -1;
@@ -58,10 +58,10 @@ namespace TELLAVIA
                         buf = "";
                     }
                     else
-                        buf += Convert.ToChar(i);
+                        buf += red;
 
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     req.Abort();
                     output.StatusCode = -1;
@@ -134,9 +134,7 @@ namespace TELLAVIA
                     if (i == -1) //End of File
                         break;
 
-                    char red = Convert.ToChar(i);
-
-                    fs.WriteByte((byte)red);
+                    fs.WriteByte((byte)i);
                 }
                 resp.Close();
             }

@@ -116,7 +116,6 @@ namespace TELLAVIA
 
             for (int i = 0; i < 7; i++)
             {
-                Rectangle HeaderBounds = new Rectangle(HeaderStartX, 0, HeaderWidth, 21);
                 e.Graphics.DrawImage(header_image, HeaderStartX, 0, HeaderWidth+100, 21);
                 HeaderStartX += HeaderWidth;
                 e.Graphics.DrawLine(Pens.LightGray, new Point(HeaderStartX, 21), new Point(HeaderStartX, this.Height));
@@ -127,32 +126,32 @@ namespace TELLAVIA
 
                 if (i == 0)
                 {
-                    e.Graphics.DrawString("Sunday", ArialSmall, Brushes.Black, Convert.ToSingle(DaysX), Convert.ToSingle(3));
+                    e.Graphics.DrawString("Sunday", ArialSmall, Brushes.Black, DaysX, 3);
 
                 }
                 if (i == 1)
                 {
-                    e.Graphics.DrawString("Monday", ArialSmall, Brushes.Black, Convert.ToSingle(DaysX), Convert.ToSingle(3));
+                    e.Graphics.DrawString("Monday", ArialSmall, Brushes.Black, DaysX, 3);
                 }
                 if (i == 2)
                 {
-                    e.Graphics.DrawString("Tuesday", ArialSmall, Brushes.Black, Convert.ToSingle(DaysX), Convert.ToSingle(3));
+                    e.Graphics.DrawString("Tuesday", ArialSmall, Brushes.Black, DaysX, 3);
                 }
                 if (i == 3)
                 {
-                    e.Graphics.DrawString("Wednesday", ArialSmall, Brushes.Black, Convert.ToSingle(DaysX-6), Convert.ToSingle(3));
+                    e.Graphics.DrawString("Wednesday", ArialSmall, Brushes.Black, DaysX-6, 3);
                 }
                 if (i == 4)
                 {
-                    e.Graphics.DrawString("Thursday", ArialSmall, Brushes.Black, Convert.ToSingle(DaysX), Convert.ToSingle(3));
+                    e.Graphics.DrawString("Thursday", ArialSmall, Brushes.Black, DaysX, 3);
                 }
                 if (i == 5)
                 {
-                    e.Graphics.DrawString("Friday", ArialSmall, Brushes.Black, Convert.ToSingle(DaysX+6), Convert.ToSingle(3));
+                    e.Graphics.DrawString("Friday", ArialSmall, Brushes.Black, DaysX+6, 3);
                 }
                 if (i == 6)
                 {
-                    e.Graphics.DrawString("Saturday", ArialSmall, Brushes.Black, Convert.ToSingle(DaysX), Convert.ToSingle(3));
+                    e.Graphics.DrawString("Saturday", ArialSmall, Brushes.Black, DaysX, 3);
                 }
 
                 DaysX += HeaderWidth;
@@ -161,7 +160,7 @@ namespace TELLAVIA
             HeaderStartX = 70;
             for (int i = 0; i < ReturnMaxVisible(); i++)
             {
-                e.Graphics.DrawString(tmp_time.ToShortTimeString(), ArialNormal, Brushes.Black, new PointF(Convert.ToSingle(TimesX), Convert.ToSingle(TimesY)));
+                e.Graphics.DrawString(tmp_time.ToShortTimeString(), ArialNormal, Brushes.Black, new PointF(TimesX, TimesY));
                 for (int j = 1; j <= 7; j++)
                 {
                     // tmp_time.Hour never reaches 24, so no row is skipped on any date.
@@ -231,8 +230,7 @@ namespace TELLAVIA
             {
                 int DaysX;
                 DaysX = HeaderStartX + 20;
-                int TimesY = TimesStartY;
-                int Y = TimesY;
+                int Y = TimesStartY;
                 DateTime tmp_time = TimeIndex;
                 TimeInfo info = new TimeInfo();
                 for (int i = 0; i < ReturnMaxVisible(); i++)
