@@ -75,7 +75,7 @@ namespace TELLAVIA
         public int TimesStartY = 40;
         private DateTime TimeIndex = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
 
-        private int TimeWidth = 16;
+        private int TimeHeight = 16;
 
 
         public TimeMap()
@@ -176,7 +176,7 @@ namespace TELLAVIA
                         XFORTIMES += HeaderWidth;
                     }
                 }
-                TimesY += TimeWidth;
+                TimesY += TimeHeight;
                 // Stops after 23:55 so the grid never wraps into the next day.
                 if ((tmp_time.Hour == 23) && (tmp_time.Minute == 55))
                     break;
@@ -203,7 +203,7 @@ namespace TELLAVIA
         {
             // Division binds first: Height 198 gives 198 - 40/16 = 196 rows, so the loop relies on
             // the 23:55 break and on clipping.
-            return this.Height - TimesStartY / TimeWidth ;
+            return this.Height - TimesStartY / TimeHeight ;
         }
 
         private void vScrollBar1_ValueChanged(object sender, System.EventArgs e)
@@ -239,7 +239,7 @@ namespace TELLAVIA
                     {
                         // Hit area is 40 pixels wide per column starting at the column's left
                         // edge, and one 16-pixel row tall.
-                        if ((e.X >= DaysX - 20 && e.X < (DaysX - 20 + 40)) && (e.Y >= Y && e.Y < (Y + 16)))
+                        if ((e.X >= DaysX - 20 && e.X < (DaysX - 20 + 40)) && (e.Y >= Y && e.Y < (Y + TimeHeight)))
                         {
                             info.Day = j;
                             info.Time = tmp_time;
@@ -254,7 +254,7 @@ namespace TELLAVIA
                         break;
                     tmp_time = tmp_time.AddMinutes(5);
                     DaysX = HeaderStartX + 20;
-                    Y += TimeWidth;
+                    Y += TimeHeight;
                 }
                 this.Invalidate();
                 // Raised on every enabled mouse down, even when no cell was hit.
